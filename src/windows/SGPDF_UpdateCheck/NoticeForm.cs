@@ -29,10 +29,10 @@ internal sealed class NoticeForm : Form
         AutoScaleMode = AutoScaleMode.None;
 
         // There is no bundled .ico, so lift the icon out of this executable.
-        var exe = Environment.ProcessPath ?? "";
+        var exe = Application.ExecutablePath ?? "";
         try
         {
-            Icon = Icon.ExtractIcon(exe, 0, S(32)) ?? Icon;
+            Icon = Icon.ExtractAssociatedIcon(exe) ?? Icon;
         }
         catch
         {
@@ -61,7 +61,7 @@ internal sealed class NoticeForm : Form
         };
         try
         {
-            badge.Image = Icon.ExtractIcon(exe, 0, 64)?.ToBitmap();
+            badge.Image = Icon.ExtractAssociatedIcon(exe)?.ToBitmap();
         }
         catch
         {
@@ -136,7 +136,11 @@ internal sealed class NoticeForm : Form
     }
 
     /// <summary>Scales a 96-DPI pixel value for the current monitor.</summary>
-    private int S(int v) => (int)Math.Round(v * DeviceDpi / 96.0);
+    private int S(int v)
+    {
+        using var g = CreateGraphics();
+        return (int)Math.Round(v * g.DpiX / 96.0);
+    }
 
     /// <summary>The requested UI font; falls back to the message box font when it is substituted.</summary>
     private static Font MakeFont(string family, float size, FontStyle style)

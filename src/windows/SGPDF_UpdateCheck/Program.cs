@@ -40,7 +40,7 @@ internal static class Program
             return mode switch
             {
                 "--register" =>
-                    ScheduledTask.Register(Environment.ProcessPath
+                    ScheduledTask.Register(Application.ExecutablePath
                         ?? Path.Combine(AppContext.BaseDirectory, "SGPDF_UpdateCheck.exe")) ? 0 : 1,
                 "--unregister" => Do(() => ScheduledTask.Unregister()),
                 "--now" => Run(force: true),
@@ -189,10 +189,9 @@ internal static class Program
 
         try
         {
-            using var handler = new SocketsHttpHandler
+            using var handler = new HttpClientHandler
             {
                 AllowAutoRedirect = false, // A 30x body is never a version number on its own.
-                ConnectTimeout = TimeSpan.FromSeconds(8),
             };
             using var http = new HttpClient(handler)
             {
