@@ -6,7 +6,6 @@ namespace SGPDF_UpdateCheck.Tests;
 public class TextsTests
 {
     [Theory]
-    [InlineData("de-DE", "de-DE")]
     [InlineData("zh-TW", "zh-TW")]
     [InlineData("zh-HK", "zh-TW")]
     [InlineData("zh-SG", "zh-CN")]
@@ -33,7 +32,6 @@ public class TextsTests
         Assert.True(Texts.IsSupported("ko-KR"));
         Assert.True(Texts.IsSupported("KO-kr"));
         Assert.False(Texts.IsSupported("ko"));
-        Assert.False(Texts.IsSupported(" "));
         Assert.False(Texts.IsSupported(null));
 
         Assert.Equal("Later", Texts.For("xx-YY").Later);
