@@ -19,7 +19,7 @@ internal sealed class NoticeForm : Form
 
     public NoticeForm(Texts t, string installed, string latest)
     {
-        Text = "SG PDF Pro";
+        Text = Texts.Title;
         FormBorderStyle = FormBorderStyle.FixedDialog;
         MaximizeBox = MinimizeBox = false;
         ShowInTaskbar = true;
