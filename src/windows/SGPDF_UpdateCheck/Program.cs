@@ -184,9 +184,6 @@ internal static class Program
     /// <summary>Returns the latest Windows version, or null when it cannot be had cleanly.</summary>
     private static Version? FetchLatest(Version installed)
     {
-        // A fixed literal: nothing under this process's control reaches the network request.
-        const string url = VersionUrl;
-
         try
         {
             using var handler = new HttpClientHandler
@@ -203,12 +200,13 @@ internal static class Program
 
             // The site publishes one JSON document with a version per platform; this checker
             // reads its own "windows" entry and nothing else.
-            using var doc = JsonDocument.Parse(http.GetStringAsync(url).GetAwaiter().GetResult());
+            // A fixed literal: nothing under this process's control reaches the network request.
+            using var doc = JsonDocument.Parse(http.GetStringAsync(VersionUrl).GetAwaiter().GetResult());
             if (doc.RootElement.ValueKind == JsonValueKind.Object
-                && doc.RootElement.TryGetProperty("windows", out var key)
-                && key.ValueKind == JsonValueKind.String)
+                && doc.RootElement.TryGetProperty("windows", out var windows)
+                && windows.ValueKind == JsonValueKind.String)
             {
-                return CleanVersion(key.GetString());
+                return CleanVersion(windows.GetString());
             }
 
             return null;
