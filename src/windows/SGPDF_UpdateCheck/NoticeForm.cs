@@ -179,7 +179,7 @@ internal sealed class NoticeForm : Form
 
     private Button MakeButton(string text, Font font, Color back, Color fore, Color border)
     {
-        var one = TextRenderer.MeasureText(text, font);
+        var textSize = TextRenderer.MeasureText(text, font);
         var button = new Button
         {
             Text = text,
@@ -189,8 +189,8 @@ internal sealed class NoticeForm : Form
             FlatStyle = FlatStyle.Flat,
             UseMnemonic = false,
             Cursor = Cursors.Hand,
-            Size = new Size(Math.Max(S(96), one.Width + S(28)),
-                            Math.Max(S(34), one.Height + S(14))),
+            Size = new Size(Math.Max(S(96), textSize.Width + S(28)),
+                            Math.Max(S(34), textSize.Height + S(14))),
         };
         button.FlatAppearance.BorderColor = border;
 
