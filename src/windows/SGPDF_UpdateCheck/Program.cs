@@ -54,7 +54,7 @@ internal static class Program
         }
     }
 
-    /// <summary>Said off to one side so a void method keeps every switch arm an expression.</summary>
+    /// <summary>Runs a void method and returns 0, so every switch arm stays an expression.</summary>
     private static int Do(Action action)
     {
         action();
